@@ -92,7 +92,7 @@ namespace tClilocEditor
 			Instance = this;
 
 			// Set directory to our own. Used in dumping and error logs.
-			Directory = Path.GetDirectoryName( System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName );
+			Directory = Path.GetDirectoryName( AppDomain.CurrentDomain.BaseDirectory );
 
 			openFileDialog2.InitialDirectory = Directory;
 			saveFileDialog2.InitialDirectory = Directory;

@@ -17,7 +17,7 @@ namespace UOPatcher
 		[STAThread]
 		private static void Main( string[] args )
 		{
-			BaseDirectory = Path.GetDirectoryName( Process.GetCurrentProcess().MainModule.FileName );
+			BaseDirectory = Path.GetDirectoryName( AppDomain.CurrentDomain.BaseDirectory );
 
 			Console.WriteLine( "UO Patcher v2.0" );
 			Console.WriteLine( "Written by: PatchSmith" );

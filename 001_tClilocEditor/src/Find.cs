@@ -36,9 +36,9 @@ namespace tClilocEditor
 			// 
 			// button1
 			// 
-			this.button1.Location = new System.Drawing.Point(232, 8);
+			this.button1.Location = new System.Drawing.Point(232, 6);
 			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(72, 20);
+			this.button1.Size = new System.Drawing.Size(72, 24);
 			this.button1.TabIndex = 1;
 			this.button1.Text = "Find next";
 			this.button1.Click += new System.EventHandler(this.button1_Click);

@@ -32,9 +32,9 @@ namespace tClilocEditor
 			// 
 			// button1
 			// 
-			this.button1.Location = new System.Drawing.Point(136, 8);
+			this.button1.Location = new System.Drawing.Point(136, 6);
 			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(56, 20);
+			this.button1.Size = new System.Drawing.Size(56, 24);
 			this.button1.TabIndex = 1;
 			this.button1.Text = "Go";
 			this.button1.Click += new System.EventHandler(this.button1_Click);

@@ -150,7 +150,7 @@ namespace Tests
 			Run( () => Call( display, "LoadPatchFile", file ) );
 			Modify( display, 500000, "Hi" );
 
-			Assert.Equal( new[] { "Success" }, Run( () => Get<MenuItem>( display, "menuItem21" ).PerformClick() ) );
+			Assert.Equal( new[] { "Success" }, Click( display, "menuItem21" ) );
 
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			doc.Load( file );

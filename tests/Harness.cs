@@ -122,9 +122,12 @@ namespace Tests
 			return method.Invoke( owner, args );
 		}
 
-		public static void Click( object owner, string name )
+		/// <summary>
+		/// Clicks a menu item, answering the modal windows it opens as Run does.
+		/// </summary>
+		public static List<string> Click( object owner, string name, Action<Form> answer = null )
 		{
-			Run( () => Get<MenuItem>( owner, name ).PerformClick() );
+			return Run( () => Get<MenuItem>( owner, name ).PerformClick(), answer );
 		}
 
 		/// <summary>

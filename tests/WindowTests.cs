@@ -125,11 +125,11 @@ namespace Tests
 			Display display = Editor();
 			Action<Form> cancel = Answer( "Cancel" ), ok = Answer( "OK" );
 
-			Assert.Equal( new[] { "Save patch file" }, Run( () => Get<MenuItem>( display, "menuItem22" ).PerformClick(), cancel ) );
+			Assert.Equal( new[] { "Save patch file" }, Click( display, "menuItem22", cancel ) );
 			Assert.Equal( "enu", Get<string>( display, "m_Language" ) );
 
 			// OK goes on to the file dialog, closed here
-			Assert.Equal( 2, Run( () => Get<MenuItem>( display, "menuItem22" ).PerformClick(), ok ).Count );
+			Assert.Equal( 2, Click( display, "menuItem22", ok ).Count );
 			Assert.Equal( "deu", Get<string>( display, "m_Language" ) );
 		}
 

@@ -33,6 +33,10 @@ namespace Tests
 
 			Assert.Equal( new[] { "Load failed" }, Run( () => Call( display, "Open", file ) ) );
 
+			// Save still writes the earlier file's whole table
+			Click( display, "menuItem2" );
+			Assert.Equal( 3, ReadTable( Get<string>( display, "m_File" ) ).Length );
+
 			// The earlier file is still the current one, and opens again
 			Call( display, "Open", Get<string>( display, "m_File" ) );
 			Assert.Equal( 3, Rows( display ).Length );
@@ -148,17 +152,17 @@ namespace Tests
 			Display display = Editor();
 			string file = PatchFile( PatchXml );
 			Run( () => Call( display, "LoadPatchFile", file ) );
-			Modify( display, 500000, "Hi" );
+			Modify( display, 500000, "你好" );
 
 			Assert.Equal( new[] { "Success" }, Click( display, "menuItem21" ) );
 
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			doc.Load( file );
-			Assert.Equal( PatchXml.Replace( "</language>", "</language><cliloc id=\"500000\"><text>Hi</text><flag>2</flag></cliloc>" ), doc.DocumentElement.OuterXml );
+			Assert.Equal( PatchXml.Replace( "</language>", "</language><cliloc id=\"500000\"><text>你好</text><flag>2</flag></cliloc>" ), doc.DocumentElement.OuterXml );
 
 			Display again = Editor();
 			Run( () => Call( again, "LoadPatchFile", file ) );
-			Assert.Equal( new[] { "Hi 500000", "Willkommen 500001", "You cannot do that. 500002", "Neu 600000" }, Rows( again ) );
+			Assert.Equal( new[] { "你好 500000", "Willkommen 500001", "You cannot do that. 500002", "Neu 600000" }, Rows( again ) );
 		}
 	}
 }

@@ -518,16 +518,19 @@ namespace tClilocEditor
 
 		private void Open( string file )
 		{
+			FileStream	fs = null;
+
 			try
 			{
 				UpdateStatus( "Building localization table..." );
 
-				// Clear localization table
-				m_Strings.Clear();
+				// Build the new localization table apart; it replaces the loaded one only once the
+				// whole file is read
+				SortedList	strings = new SortedList();
 
 				// Table layout: a six-byte header (an int32 then an int16), then records of int32
 				// number, one flag byte, an int16 byte count and that many UTF-8 bytes.
-				FileStream	fs = new FileStream( file, FileMode.Open, FileAccess.Read, FileShare.Read );
+				fs = new FileStream( file, FileMode.Open, FileAccess.Read, FileShare.Read );
 				BinaryReader	bin = new BinaryReader( fs );
 
 				// Skip the file header
@@ -550,15 +553,15 @@ namespace tClilocEditor
 					ClilocEntry entry = new ClilocEntry( number, text, flag );
 
 					// A number that appears twice in the file makes Add throw, so the whole load
-					// fails. The table was cleared above, so after a failure it holds only the
-					// records read so far, and m_File still names the previous file.
-					m_Strings.Add( number, entry );
+					// fails, and the loaded table and m_File stay as they were.
+					strings.Add( number, entry );
 				}
 
 				bin.Close();
 				fs.Close();
 
-				// Change current open file
+				// Change current table and open file
+				m_Strings = strings;
 				m_File = file;
 
 				// Create our ClilocEntry to ListViewItem lookup
@@ -566,6 +569,10 @@ namespace tClilocEditor
 			}
 			catch
 			{
+				// Release the file, so a retry or a later save can reach it
+				if ( fs != null )
+					fs.Close();
+
 				DialogResult result = MessageBox.Show( "UO Localization was unable to open the selected file. It may not be a proper cliloc file or it may be in use by another process.\r\n\r\nDo you wish to try to reload the file?", "Load failed", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error );
 
 				if ( result == DialogResult.Retry )
@@ -776,9 +783,9 @@ namespace tClilocEditor
 				UpdateStatus( "Creating patch file..." );
 
 				FileStream fs = new FileStream( file, FileMode.Create );
-				// Encoding.Default is the system ANSI code page on .NET Framework. The XML
-				// declaration names that encoding, so XmlDocument can decode the file on load.
-				XmlTextWriter writer = new XmlTextWriter( fs, Encoding.Default );
+				// UTF-8 holds every text of every language. The XML declaration names that
+				// encoding, so XmlDocument can decode the file on load.
+				XmlTextWriter writer = new XmlTextWriter( fs, Encoding.UTF8 );
 		
 				//<?xml version="1.0" ?>
 				writer.WriteStartDocument();

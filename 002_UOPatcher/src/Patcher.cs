@@ -116,6 +116,9 @@ namespace UOPatcher
 				return;
 			}
 
+			FileStream tempStream = null;
+			FileStream mainStream = null;
+
 			try
 			{
 				FileInfo info = new FileInfo(path);
@@ -125,8 +128,8 @@ namespace UOPatcher
 				// table is written under the original name.
 				info.MoveTo(tempPath);
 
-				FileStream tempStream = new FileStream(tempPath, FileMode.Open);
-				FileStream mainStream = new FileStream(path, FileMode.Create);
+				tempStream = new FileStream(tempPath, FileMode.Open);
+				mainStream = new FileStream(path, FileMode.Create);
 
 				BinaryReader reader = new BinaryReader(tempStream);
 				BinaryWriter writer = new BinaryWriter(mainStream);
@@ -182,6 +185,15 @@ namespace UOPatcher
 			}
 			catch(Exception e)
 			{
+				// Release both files, and once the new table is begun, put the original back
+				if (tempStream != null)
+					tempStream.Close();
+				if (mainStream != null)
+				{
+					mainStream.Close();
+					File.Delete(path);
+					File.Move(tempPath, path);
+				}
 				Console.WriteLine(e.ToString());
 				Console.ReadLine();				
 			}

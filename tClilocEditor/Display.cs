@@ -202,7 +202,7 @@ namespace tClilocEditor
 			this.listView1.Size = new System.Drawing.Size(624, 432);
 			this.listView1.TabIndex = 0;
 			this.listView1.View = System.Windows.Forms.View.Details;
-			this.listView1.DoubleClick += new System.EventHandler(this.listView1_Click);
+			this.listView1.DoubleClick += new System.EventHandler(this.listView1_DoubleClick);
 			// 
 			// columnHeader1
 			// 
@@ -438,7 +438,7 @@ namespace tClilocEditor
 			this.Name = "Display";
 			this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
 			this.Text = "UO Localization";
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.FormClosing);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.Display_Closing);
 			this.ResumeLayout(false);
 
 		}
@@ -454,7 +454,7 @@ namespace tClilocEditor
 
 		#region Application Specific Functionality
 
-		private void FormClosing( object sender, System.ComponentModel.CancelEventArgs e )
+		private void Display_Closing( object sender, System.ComponentModel.CancelEventArgs e )
 		{
 			Dispose();
 		}
@@ -898,8 +898,6 @@ namespace tClilocEditor
 
 			UpdateStatus( "Loading..." );
 
-			int index = 0;
-
 			// For all localization strings
 			foreach ( ClilocEntry entry in m_Strings.Values )
 			{
@@ -911,8 +909,6 @@ namespace tClilocEditor
 
 				// Remember it index for to generate our ClilocEntry to ListViewItem lookup
 				entry.ItemIndex = item.Index;
-
-				index++;
 			}
 
 			listView1.EndUpdate();
@@ -954,7 +950,7 @@ namespace tClilocEditor
 
 		/// <summary>
 		/// Column 0 holds the text and column 1 holds the number. The copy helpers and
-		/// listView1_Click read them by these positions.
+		/// listView1_DoubleClick read them by these positions.
 		/// </summary>
 		public static ListViewItem CreateItem( ClilocEntry entry )
 		{
@@ -1156,7 +1152,7 @@ namespace tClilocEditor
 			form.Show();
 		}
 
-		private void listView1_Click( object sender, EventArgs e )
+		private void listView1_DoubleClick( object sender, EventArgs e )
 		{
 			ListViewItem item = listView1.FocusedItem;
 

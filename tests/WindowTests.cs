@@ -82,7 +82,7 @@ namespace Tests
 		{
 			// A double-click on a row of the main list
 			Get<ListView>( display, "listView1" ).Items[ row ].Focused = true;
-			Call( display, "listView1_Click", null, EventArgs.Empty );
+			Call( display, "listView1_DoubleClick", null, EventArgs.Empty );
 			Edit edit = Last<Edit>();
 			Enter( edit, button, text );
 			return edit;

@@ -111,7 +111,7 @@ namespace UOPatcher
 			string tempPath = String.Format( "{0}.temp", path );
 			if (!File.Exists(path))
 			{
-				Console.Write("failed", file);
+				Console.Write("failed");
 				Console.WriteLine("Unable to find {0}", file );
 				return;
 			}
@@ -144,25 +144,25 @@ namespace UOPatcher
 				while (reader.PeekChar() != -1)
 				{
 					int number = reader.ReadInt32();
-					byte flag2 = reader.ReadByte();
+					byte entryFlag = reader.ReadByte();
 					// The length is a signed 16-bit count of bytes; WriteCliloc casts back to
 					// short, so patch text over 32767 UTF-8 bytes would wrap and corrupt the
 					// table.
-					short lenght = reader.ReadInt16();
-					byte[] buffer = reader.ReadBytes(lenght);
+					short length = reader.ReadInt16();
+					byte[] buffer = reader.ReadBytes(length);
 
 					if (m_Patch[number] != null )
 					{
 						PatchInfo patchInfo = (PatchInfo)m_Patch[number];
 
-						flag2 = patchInfo.Flag;
+						entryFlag = patchInfo.Flag;
 						buffer = Encoding.UTF8.GetBytes(patchInfo.Text);
 
 						// Removing matched entries leaves only ids absent from the file, which the
 						// loop after the copy appends at the end.
 						m_Patch.Remove(number);
 					}
-					WriteCliloc(writer, number, flag2, buffer);
+					WriteCliloc(writer, number, entryFlag, buffer);
 				}
 
 				reader.Close();
@@ -170,13 +170,13 @@ namespace UOPatcher
 
 				// Appended ids come out in ascending order because SortedList keeps its keys
 				// sorted.
-				foreach(PatchInfo info2 in m_Patch.Values)
+				foreach(PatchInfo patchInfo in m_Patch.Values)
 				{
-					int number = info2.Number;
-					byte flag2 = info2.Flag;
-					byte[] buffer = Encoding.UTF8.GetBytes(info2.Text);
+					int number = patchInfo.Number;
+					byte entryFlag = patchInfo.Flag;
+					byte[] buffer = Encoding.UTF8.GetBytes(patchInfo.Text);
 
-					WriteCliloc(writer, number, flag2, buffer);
+					WriteCliloc(writer, number, entryFlag, buffer);
 				}
 
 				writer.Close();
